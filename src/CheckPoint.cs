@@ -76,7 +76,7 @@ namespace Platformer
                 }
                 reached = true;
                 text.hide = false;
-                soundbank.PlayCue(Sprite.SoundEffects.Good_Action_2);
+                soundbank.PlayCue(Library.Sprite.SoundEffects.Good_Action_2);
                 // Timer is in milliseconds and is clamped at zero, so reaching a checkpoint early
                 // never makes the clock negative.
                 timer -= 15000;

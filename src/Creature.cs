@@ -466,7 +466,7 @@ namespace Platformer
                     singleJumpY = rectangle.Y;
 
                     if(!(this is Monster))
-                        soundbank.PlayCue(SoundEffects.classic_video_game_character_jump_01);
+                        soundbank.PlayCue(Library.Sprite.SoundEffects.classic_video_game_character_jump_01);
 
                     // Passing the floor lets moving or falling platforms add their speed to the
                     // jump.
@@ -481,19 +481,19 @@ namespace Platformer
                             jumpedTwice = true;
                             // A wall kick pushes away from the wall and consumes the double jump.
                             Skip(-maxSkipSideSpeed, maxSkipUpSpeed);
-                            soundbank.PlayCue(SoundEffects.classic_video_game_character_jump_03);
+                            soundbank.PlayCue(Library.Sprite.SoundEffects.classic_video_game_character_jump_03);
                         }
                         else if (_isTouchingWallOnLeftSlide)
                         {
                             jumpedTwice = true;
                             Skip(maxSkipSideSpeed, maxSkipUpSpeed);
-                            soundbank.PlayCue(SoundEffects.classic_video_game_character_jump_03);
+                            soundbank.PlayCue(Library.Sprite.SoundEffects.classic_video_game_character_jump_03);
                         }
                         else if (!jumpedTwice && singleJumpY >= rectangle.Y)
                         {
                             jumpedTwice = true;
                             Jump(null, maxJumpSpeed);
-                            soundbank.PlayCue(SoundEffects.classic_video_game_character_jump_01);
+                            soundbank.PlayCue(Library.Sprite.SoundEffects.classic_video_game_character_jump_01);
                         }
                     }
                 }
@@ -571,7 +571,7 @@ namespace Platformer
                     else
                         dead = true;
 
-                    soundBank.PlayCue(SoundEffects.gameover07);
+                    soundBank.PlayCue(Library.Sprite.SoundEffects.gameover07);
                 }
                 else if (this is Monster && roof is Player && !((Player)roof).ghost)
                 {
@@ -636,7 +636,7 @@ namespace Platformer
                     // A killed monster stops moving at once so it drops straight down.
                     if (kill)
                     {
-                        soundBank.PlayCue(SoundEffects.squish01);
+                        soundBank.PlayCue(Library.Sprite.SoundEffects.squish01);
                         this.dead = true;
                         this.jumpSpeed = 0;
                         actualSpeed.X = 0;

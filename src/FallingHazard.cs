@@ -77,7 +77,7 @@ namespace Platformer
                     this.timer += gameTime.ElapsedGameTime.Milliseconds;
                     if (this.timer >= this.delay)
                     {
-                        soundBank.PlayCue(SoundEffects.Bad_Action_3);
+                        soundBank.PlayCue(Library.Sprite.SoundEffects.Bad_Action_3);
                         this.goingDown = true;
                     }
                 }

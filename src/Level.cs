@@ -5,8 +5,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Audio;
-using Microsoft.Xna.Framework.Storage;
-using Library;
+using Platformer.Library;
 
 namespace Platformer
 {
@@ -1291,7 +1290,7 @@ namespace Platformer
             currentPoint.X += 128;
             RandomSprite(1);
 
-            end = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]]);
+            end = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]], false);
             end.restricted = true;
             end.restrictedCoin = true;
             end.restrictedThwumper = true;
@@ -1388,7 +1387,7 @@ namespace Platformer
                 scene.players[i].Say(scene.players[i].FlavourDialogue(flavour));
             }
 
-			start = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]]);
+			start = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]], false);
             start.restricted = true;
             start.restrictedCoin = true;
             start.restrictedThwumper = true;
@@ -1603,7 +1602,7 @@ namespace Platformer
 					}
 				}
 
-				end = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]]);
+				end = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]], false);
                 end.restricted = true;
                 end.restrictedCoin = true;
                 end.restrictedThwumper = true;

@@ -869,7 +869,7 @@ namespace Platformer
                 if((!rhinoInitialCharge && _isTouchingFloor && _isTouchingWallOnRight && IsFacingRight() && !(this.rightWall is Creature))
                     || (_isTouchingWallOnLeft && IsFacingLeft() && !(this.leftWall is Creature)))
                 {
-                    soundBank.PlayCue(SoundEffects.bwv_impact_crash_metal_02);
+                    soundBank.PlayCue(Library.Sprite.SoundEffects.bwv_impact_crash_metal_02);
                     this.stunned = true;
                     QueueAnim(rhinoBossStun);
                     this.hurtOn = Monster.HurtOn.None;

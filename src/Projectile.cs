@@ -172,7 +172,7 @@ namespace Platformer
                 this.hide = false;
 
                 if (fired)
-                    soundbank.PlayCue(SoundEffects.laser_gun_short_blast_09a);
+                    soundbank.PlayCue(Library.Sprite.SoundEffects.laser_gun_short_blast_09a);
             }
 
             if(!this.notStarted)
@@ -192,7 +192,7 @@ namespace Platformer
                         this.rotation = this.initRotation;
 
                         if (fired)
-                            soundbank.PlayCue(SoundEffects.laser_gun_short_blast_09a);
+                            soundbank.PlayCue(Library.Sprite.SoundEffects.laser_gun_short_blast_09a);
                     }
                 }
 

@@ -54,7 +54,7 @@ namespace Platformer
                 if (creatures[c].floors.Contains(this))
                 {
                     if (!(creatures[c] is Monster))
-                        soundbank.PlayCue(SoundEffects.classic_video_game_character_jump_06);
+                        soundbank.PlayCue(Library.Sprite.SoundEffects.classic_video_game_character_jump_06);
 
                     // Resetting jumpedTwice grants a fresh double jump after each bounce.
                     creatures[c].jumpedTwice = false;

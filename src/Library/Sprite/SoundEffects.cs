@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
-namespace Library.Sprite
+namespace Platformer.Library.Sprite
 {
     /// <summary>
     /// Shared names of sound effects, kept as public static fields so that each name is written

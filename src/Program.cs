@@ -1,0 +1,11 @@
+namespace Platformer
+{
+    public static class Program
+    {
+        static void Main()
+        {
+            using (PlatformerGame game = new PlatformerGame())
+                game.Run();
+        }
+    }
+}
