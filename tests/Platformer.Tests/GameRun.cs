@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
@@ -8,11 +9,12 @@ namespace Platformer.Tests
 {
     /// <summary>
     /// The real game stepped one frame at a time, with virtual pads attached after it is built.
-    /// It is never disposed: that shuts OpenAL down for the whole process, and the next game's
-    /// sound then fails to start.
+    /// It is never disposed, nor left to the finalizer: that shuts OpenAL down for the whole
+    /// process, and the next game's sound then fails to start.
     /// </summary>
     public sealed class GameRun
     {
+        static List<PlatformerGame> games = new List<PlatformerGame>();
         public PlatformerGame game = new PlatformerGame();
         public VirtualPad[] pads;
 
@@ -24,6 +26,7 @@ namespace Platformer.Tests
         /// </summary>
         public GameRun(int padCount)
         {
+            games.Add(game);
             while (SDL_NumJoysticks() > 0)
                 SDL_JoystickDetachVirtual(0);
             pads = new VirtualPad[padCount];
