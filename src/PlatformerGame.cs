@@ -158,7 +158,7 @@ namespace Platformer
 
         void UpdateEditor(GameTime gameTime)
         {
-            selection.Update(gameTime, gui);
+            selection.Update(gameTime, gui, ScenePieces());
             gui.Update(gameTime);
             level.HandleSelection(selection);
             camera.UpdateCamera(selection.currentSprite.rectangle, false);
@@ -174,6 +174,31 @@ namespace Platformer
                 selection.reset = false;
                 level.HandleReset();
             }
+        }
+
+        // Every piece the editor can pick or bump into, in the order the scene draws them.
+        List<Sprite> ScenePieces()
+        {
+            Level.allSprites scene = level.scene;
+            List<Sprite> pieces = new List<Sprite>(scene.sprites);
+            pieces.AddRange(scene.backgroundSprites);
+            pieces.AddRange(scene.texts);
+            pieces.AddRange(scene.decals);
+            pieces.AddRange(scene.belts);
+            pieces.AddRange(scene.teleports);
+            pieces.AddRange(scene.zoomZones);
+            pieces.AddRange(scene.cps);
+            pieces.AddRange(scene.coins);
+            pieces.AddRange(scene.sproingys);
+            pieces.AddRange(scene.hazards);
+            pieces.AddRange(scene.projectiles);
+            pieces.AddRange(scene.thwumpers);
+            pieces.AddRange(scene.touchfallers);
+            pieces.AddRange(scene.updowns);
+            pieces.AddRange(scene.movingPlatforms);
+            pieces.AddRange(scene.players);
+            pieces.AddRange(scene.monsters);
+            return pieces;
         }
 
         protected override void Draw(GameTime gameTime)

@@ -917,7 +917,7 @@ namespace Platformer
         }
 
 
-        public void Update(GameTime gameTime,GUI gui)
+        public void Update(GameTime gameTime,GUI gui, List<Sprite> sprites)
         {
             // The state is shifted before reading, so every press-edge test compares this frame
             // with the last. Only controller one drives the editor.
@@ -937,10 +937,12 @@ namespace Platformer
                     // In pick mode the cursor is reset every frame, undoing any resize or texture
                     // change.
                     SetCursor();
+                    Pick(sprites);
                 }
                 else if (currentMode == Mode.Place)
                 {
                     Resize(gameTime);
+                    Collision(sprites);
                     Placement();
                     if(currentSprite is MovingPlatform)
                         ((MovingPlatform)currentSprite).UpdateLimits();
