@@ -486,8 +486,8 @@ namespace Platformer
         }
 
         /// <summary>
-        /// Applies this button's action to the selection. Save, Load and Blank do nothing here, and
-        /// any Show* type has no case, so clicking it changes nothing.
+        /// Applies this button's action to the selection. Save and Load only raise flags for the
+        /// owner, Blank does nothing, and any Show* type has no case, so clicking it changes nothing.
         /// </summary>
         public void Click(Selection selection)
         {
@@ -557,8 +557,10 @@ namespace Platformer
                     selection.currentSprite.FlipTextureVert();
                     break;
                 case Type.SaveLevel:
+                    selection.saveLevelFlag = true;
                     break;
                 case Type.LoadLevel:
+                    selection.loadLevelFlag = true;
                     break;
                 case Type.ChangeLevelIndex:
                     selection.levelIndex += 1;

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Serialization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
@@ -948,6 +951,105 @@ namespace Platformer
             scene = new allSprites(true);
             playerDeaths = 0;
 		}
+
+        #region Level Files
+
+        // Pad states, dust and contacts are rebuilt every frame, and limit markers on load, so a
+        // level file leaves them out.
+        static XmlSerializer LevelSerializer()
+        {
+            XmlAttributeOverrides overrides = new XmlAttributeOverrides();
+            XmlAttributes ignore = new XmlAttributes { XmlIgnore = true };
+            foreach (string field in new string[] { "currentState", "previousState", "particles", "blobs" })
+                overrides.Add(typeof(Player), field, ignore);
+            foreach (string field in new string[] { "floor", "roof", "leftWall", "rightWall", "floors" })
+                overrides.Add(typeof(Creature), field, ignore);
+            overrides.Add(typeof(MovingPlatform), "limitsDisplay", ignore);
+            return new XmlSerializer(typeof(allSprites), overrides, new Type[] { typeof(FallingHazard) }, null, null);
+        }
+
+        public void SaveLevel(string path)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            using (FileStream stream = File.Create(path))
+                LevelSerializer().Serialize(stream, scene);
+        }
+
+        // Players and monsters get their Random only through their constructors, so each is built
+        // anew and then takes the file's public fields.
+        static T Rebuild<T>(T loaded, T built)
+        {
+            foreach (FieldInfo field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance))
+                field.SetValue(built, field.GetValue(loaded));
+            return built;
+        }
+
+        // A slot with no file leaves the level as it is.
+        public void LoadLevel(string path, SpriteFont spriteFont, Camera camera, Rectangle window)
+        {
+            if (!File.Exists(path))
+                return;
+
+            using (FileStream stream = File.OpenRead(path))
+                scene = (allSprites)LevelSerializer().Deserialize(stream);
+
+            // The first texture list that holds the file's terrain becomes the level's.
+            List<XTexture>[] lists = { texturesGrass, texturesSand, texturesCave, texturesMountain };
+            for (int i = 0; i < lists.Length; i++)
+                if (scene.sprites.Count > 0 && lists[i].Exists(t => t.name.Equals(scene.sprites[0].texture.name)))
+                {
+                    currentTextureType = (TextureType)i;
+                    textures = lists[i];
+                    break;
+                }
+
+            for (int i = 0; i < scene.players.Count; i++)
+            {
+                Player p = scene.players[i];
+                scene.players[i] = Rebuild(p, new Player(p.rectangle.Location, p.rectangle.Size, p.playerIndex, p.walkIndex, p.walkIndex / 5, r));
+                scene.players[i].textures = Player.playerTextures;
+            }
+
+            for (int i = 0; i < scene.monsters.Count; i++)
+            {
+                Monster m = scene.monsters[i];
+                scene.monsters[i] = Rebuild(m, new Monster(m.rectangle.Location, m.rectangle.Size, textures[FindMovedTexture(m.texture)], m.currentType, r));
+            }
+
+            List<Sprite> all = new List<Sprite>(scene.getAllSprites());
+            all.AddRange(scene.backgroundSprites);
+            all.AddRange(scene.coins);
+            all.AddRange(scene.fallingHazards);
+            all.AddRange(scene.hazards);
+            all.AddRange(scene.projectiles);
+            all.AddRange(scene.decals);
+            all.AddRange(scene.zoomZones);
+            all.AddRange(scene.texts);
+            all.AddRange(scene.cps);
+            all.AddRange(scene.cps.Select(cp => cp.text));
+            for (int i = 0; i < all.Count; i++)
+                all[i].texture = textures[FindMovedTexture(all[i].texture)];
+
+            for (int i = 0; i < scene.texts.Count; i++)
+                scene.texts[i].SetSpriteFont(spriteFont);
+            for (int i = 0; i < scene.cps.Count; i++)
+                scene.cps[i].text.SetSpriteFont(spriteFont);
+            for (int i = 0; i < scene.movingPlatforms.Count; i++)
+                scene.movingPlatforms[i].AddLimitSprites();
+
+            // The sky is a gradient made with the level, which no file holds, so it is made anew.
+            if (scene.decals.RemoveAll(d => d.noScroll) > 0)
+                GenerateBackground(camera, window);
+            limits = camera.GetPlayArea(ref scene, window);
+
+            focus = 0;
+            timer = 0;
+            playerDeaths = 0;
+            HandleReset();
+            camera.FindPlayArea(ref scene, window);
+        }
+
+        #endregion
 
         #region Level Generation
 

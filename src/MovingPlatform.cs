@@ -92,7 +92,7 @@ namespace Platformer
         }
 
         // Adds all limits
-        private void AddLimitSprites()
+        public void AddLimitSprites()
         {
             // Index 0 marks the negative limit and index 1 the positive one; UpdateLimits expects
             // exactly these two.

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -140,7 +141,12 @@ namespace Platformer
                     UpdateEditor(gameTime);
                 else
                 {
+                    int levelIndex = selection.levelIndex;
                     level.Update(gameTime, soundBank, camera, selection, window);
+
+                    // A ChangeLevel teleport asks for another slot by changing the index.
+                    if (selection.levelIndex != levelIndex)
+                        LoadLevel();
 
                     if (level.playerDeaths > level.maxPlayerDeaths || level.timer > level.maxTimer)
                         GenerateLevel(Level.LastMissionType.Failed);
@@ -174,6 +180,31 @@ namespace Platformer
                 selection.reset = false;
                 level.HandleReset();
             }
+
+            if (selection.saveLevelFlag)
+            {
+                selection.saveLevelFlag = false;
+                level.SaveLevel(LevelPath());
+            }
+
+            if (selection.loadLevelFlag)
+            {
+                selection.loadLevelFlag = false;
+                LoadLevel();
+            }
+        }
+
+        public string LevelPath()
+        {
+            return Path.Combine("Levels", "Level" + selection.levelIndex + ".xml");
+        }
+
+        // Play needs a player to follow, so a file without one opens in the editor.
+        void LoadLevel()
+        {
+            level.LoadLevel(LevelPath(), font, camera, window);
+            if (level.scene.players.Count == 0)
+                editorMode = true;
         }
 
         // Every piece the editor can pick or bump into, in the order the scene draws them.

@@ -31,6 +31,8 @@ namespace Platformer
         public bool reset = false;
         public bool clearLevelFlag = false;
         public bool randomiseLevelFlag = false;
+        public bool saveLevelFlag = false;
+        public bool loadLevelFlag = false;
 
         public Selection(Point position, List<XTexture> textures, int textureIndex, SpriteFont spriteFont)
         {

@@ -17,6 +17,7 @@ namespace Platformer.Stubs
         [DllImport(sdl)] static extern IntPtr SDL_JoystickOpen(int deviceIndex);
         [DllImport(sdl)] static extern int SDL_JoystickSetVirtualButton(IntPtr joystick, int button, byte value);
         [DllImport(sdl)] static extern int SDL_JoystickSetVirtualAxis(IntPtr joystick, int axis, short value);
+        [DllImport(sdl)] static extern void SDL_JoystickUpdate();
 
         IntPtr joystick;
 
@@ -35,19 +36,18 @@ namespace Platformer.Stubs
         public void Set(string control, float value)
         {
             int button = Array.IndexOf(buttons, control);
-            if (button >= 0)
-            {
-                SDL_JoystickSetVirtualButton(joystick, button, (byte)(value != 0 ? 1 : 0));
-                return;
-            }
-
             int axis = Array.IndexOf(axes, control);
-            if (axis < 0)
+            if (button >= 0)
+                SDL_JoystickSetVirtualButton(joystick, button, (byte)(value != 0 ? 1 : 0));
+            else if (axis >= 0)
+                // SDL's Y axes grow downward.
+                SDL_JoystickSetVirtualAxis(joystick, axis, (short)Math.Clamp((control.EndsWith("Y") ? -value : value) * 32767, -32768, 32767));
+            else
                 throw new ArgumentException("Unknown control " + control);
-            // SDL's Y axes grow downward.
-            if (control.EndsWith("Y"))
-                value = -value;
-            SDL_JoystickSetVirtualAxis(joystick, axis, (short)Math.Clamp(value * 32767, -32768, 32767));
+
+            // The pad's state is taken over at once, not at the next event loop, so a press
+            // between two loops of a slow frame is not lost.
+            SDL_JoystickUpdate();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -14,28 +13,6 @@ namespace Platformer.Tests
 
         Selection selection { get { return run.game.selection; } }
 
-        void OpenEditor()
-        {
-            run.NewGame();
-            run.Frames(30);
-            run.Press(0, "Back");
-        }
-
-        Button FindButton(Button.Type type)
-        {
-            return run.game.gui.panels.SelectMany(p => p.buttons).First(b => GameRun.Field<Button.Type>(b, "currentType") == type);
-        }
-
-        /// <summary>
-        /// Puts the pointer on the button, then presses X.
-        /// </summary>
-        void Click(Button.Type type, int times = 1)
-        {
-            GameRun.Field<Sprite>(selection, "mouseSprite").rectangle.Location = FindButton(type).rectangle.Location + new Point(2, 2);
-            for (int i = 0; i < times; i++)
-                run.Press(0, "X");
-        }
-
         /// <summary>
         /// Puts the pick cursor on the piece, then presses A.
         /// </summary>
@@ -48,7 +25,7 @@ namespace Platformer.Tests
         [Fact]
         public void BackTogglesEditorAndRightStickMovesClampedPointer()
         {
-            OpenEditor();
+            run.OpenEditor();
             Assert.True(run.game.editorMode);
             Assert.Equal(7, run.game.gui.panels.Count);
             Color[] pixel = new Color[1];
@@ -75,7 +52,7 @@ namespace Platformer.Tests
         [Fact]
         public void PickedPieceFollowsStickAndIsPlacedBack()
         {
-            OpenEditor();
+            run.OpenEditor();
             Sprite block = run.level.scene.sprites[1];
             int count = run.level.scene.sprites.Count;
             Pick(block);
@@ -91,20 +68,20 @@ namespace Platformer.Tests
 
             // Resize mode widens with the same stick.
             int width = selection.currentSprite.rectangle.Width;
-            Click(Button.Type.MoveOrResize);
+            run.Click(Button.Type.MoveOrResize);
             run.Press(0, "LeftX", 10);
             Assert.True(selection.currentSprite.rectangle.Width > width);
             Assert.Equal(moved, selection.currentSprite.rectangle.Location);
-            Click(Button.Type.MoveOrResize);
+            run.Click(Button.Type.MoveOrResize);
 
             // Nudge mode steps one unit per push.
-            Click(Button.Type.ChangeNudgeMode);
+            run.Click(Button.Type.ChangeNudgeMode);
             run.Press(0, "LeftX", 10);
             Assert.Equal(moved.X + 1, selection.currentSprite.rectangle.X);
 
             // Collide mode pushes the piece out of a solid block it is laid over.
-            Click(Button.Type.ChangeNudgeMode, 2);
-            Click(Button.Type.CollideMode);
+            run.Click(Button.Type.ChangeNudgeMode, 2);
+            run.Click(Button.Type.CollideMode);
             Sprite ground = run.level.scene.sprites[0];
             selection.currentSprite.rectangle.Location = new Point(ground.rectangle.X, ground.rectangle.Y - selection.currentSprite.rectangle.Height + 4);
             run.Frames(1);
@@ -114,70 +91,70 @@ namespace Platformer.Tests
         [Fact]
         public void ButtonsActOnTheSelectedPiece()
         {
-            OpenEditor();
-            Click(Button.Type.ChangeMode);
+            run.OpenEditor();
+            run.Click(Button.Type.ChangeMode);
             Assert.Equal(Selection.Mode.Place, selection.currentMode);
 
-            Click(Button.Type.ChangeTypeUp);
+            run.Click(Button.Type.ChangeTypeUp);
             Assert.IsType<Sproingy>(selection.currentSprite);
-            Assert.Equal("Sproingy", GameRun.Field<string>(FindButton(Button.Type.ShowType), "label"));
-            Assert.Equal("Power", GameRun.Field<string>(FindButton(Button.Type.ShowFeature), "label"));
+            Assert.Equal("Sproingy", GameRun.Field<string>(run.FindButton(Button.Type.ShowType), "label"));
+            Assert.Equal("Power", GameRun.Field<string>(run.FindButton(Button.Type.ShowFeature), "label"));
             int sproingys = run.level.scene.sproingys.Count;
             run.Press(0, "A");
             Assert.Equal(sproingys + 1, run.level.scene.sproingys.Count);
-            Click(Button.Type.RaiseSpriteFeature);
+            run.Click(Button.Type.RaiseSpriteFeature);
             Assert.Equal(1.1, ((Sproingy)selection.currentSprite).power, 6);
-            Click(Button.Type.ChangeFeature);
-            Assert.Equal("Type", GameRun.Field<string>(FindButton(Button.Type.ShowFeature), "label"));
+            run.Click(Button.Type.ChangeFeature);
+            Assert.Equal("Type", GameRun.Field<string>(run.FindButton(Button.Type.ShowFeature), "label"));
 
-            Click(Button.Type.ChangeTypeDown);
+            run.Click(Button.Type.ChangeTypeDown);
             Sprite piece = selection.currentSprite;
             XTexture texture = piece.texture;
-            Click(Button.Type.ChangeTexture);
+            run.Click(Button.Type.ChangeTexture);
             Assert.NotSame(texture, piece.texture);
 
-            Click(Button.Type.PosOrNeg);
-            Click(Button.Type.ChangeBrightness);
-            Click(Button.Type.ChangeA);
+            run.Click(Button.Type.PosOrNeg);
+            run.Click(Button.Type.ChangeBrightness);
+            run.Click(Button.Type.ChangeA);
             Assert.Equal(new Color(250, 250, 250, 250), piece.color);
-            Click(Button.Type.ResetColour);
+            run.Click(Button.Type.ResetColour);
             Assert.Equal(Color.LightGray, piece.color);
 
-            Click(Button.Type.FlipTextureVert);
+            run.Click(Button.Type.FlipTextureVert);
             Assert.Equal(SpriteEffects.FlipVertically, piece.spriteEffects);
-            Click(Button.Type.ChangeLayer);
+            run.Click(Button.Type.ChangeLayer);
             Assert.Equal(0.4f, piece.layer);
 
             // The second Sprite texture is the 128 x 112 platform.
-            Click(Button.Type.RepeatX);
-            Click(Button.Type.RepeatY, 2);
-            Click(Button.Type.ReduceY);
+            run.Click(Button.Type.RepeatX);
+            run.Click(Button.Type.RepeatY, 2);
+            run.Click(Button.Type.ReduceY);
             Assert.Equal(new Point(256, 224), piece.rectangle.Size);
-            Click(Button.Type.ChangeScaleUp);
+            run.Click(Button.Type.ChangeScaleUp);
             Assert.Equal(1.02, piece.textureScale, 6);
             Assert.Equal(new Point(130, 114), piece.rectangle.Size);
-            Click(Button.Type.ResetTextureScale);
-            Click(Button.Type.Shrink);
+            run.Click(Button.Type.ResetTextureScale);
+            run.Click(Button.Type.Shrink);
             Assert.Equal(new Point(118, 102), piece.rectangle.Size);
             run.Frames(1);
-            Assert.Equal("118 x 102", GameRun.Field<string>(FindButton(Button.Type.ShowDimensions), "label"));
+            Assert.Equal("118 x 102", GameRun.Field<string>(run.FindButton(Button.Type.ShowDimensions), "label"));
         }
 
         [Fact]
         public void NewLevelRandomAndResetButtons()
         {
-            OpenEditor();
+            run.OpenEditor();
             MovingPlatform platform = new MovingPlatform(new Point(0, -800), new Point(128, 32), run.level.scene.sprites[0].texture, 0.5f, new Point(200, 0));
             run.level.scene.movingPlatforms.Add(platform);
             platform.rectangle.X = 150;
-            Click(Button.Type.Reset);
+            run.Click(Button.Type.Reset);
             Assert.Equal(0, platform.rectangle.X);
 
-            Click(Button.Type.NewLevel);
+            run.Click(Button.Type.NewLevel);
             Assert.Empty(run.level.scene.sprites);
             Assert.Empty(run.level.scene.players);
 
-            Click(Button.Type.RandomLevel);
+            run.Click(Button.Type.RandomLevel);
             Assert.Equal(2, run.level.progress);
             Assert.NotEmpty(run.level.scene.sprites);
             Assert.NotEmpty(run.level.scene.players);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
@@ -69,6 +70,28 @@ namespace Platformer.Tests
         public void NewGame()
         {
             Press(0, "A");
+        }
+
+        public void OpenEditor()
+        {
+            NewGame();
+            Frames(30);
+            Press(0, "Back");
+        }
+
+        public Button FindButton(Button.Type type)
+        {
+            return game.gui.panels.SelectMany(p => p.buttons).First(b => Field<Button.Type>(b, "currentType") == type);
+        }
+
+        /// <summary>
+        /// Puts the pointer on the button, then presses X.
+        /// </summary>
+        public void Click(Button.Type type, int times = 1)
+        {
+            Field<Sprite>(game.selection, "mouseSprite").rectangle.Location = FindButton(type).rectangle.Location + new Point(2, 2);
+            for (int i = 0; i < times; i++)
+                Press(0, "X");
         }
 
         public static T Field<T>(object owner, string name)
