@@ -671,12 +671,6 @@ namespace Platformer
                     selection.currentSprite.rectangle.Height += 10;
                     selection.currentSprite.rectangle.X -= 5;
                     selection.currentSprite.rectangle.Y -= 5;
-                    // Growing also switches the selection's sprite type to Decal and resets its
-                    // texture after the resize.
-                    selection.selectedSpriteType = Selection.SpriteType.Decal;
-                    selection.ChangeSpriteType();
-                    selection.SetTextureToDefault();
-
                     break;
                 case Type.Shrink:
                     // Each side has a floor of 10, but the corner still moves by 5 even when

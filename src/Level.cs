@@ -83,9 +83,9 @@ namespace Platformer
             public List<CheckPoint> cps;
 
             /// <summary>
-            /// These lists are built on the first getter call and never rebuilt, so anything added
-            /// to the public lists afterwards is missing from them. Clear replaces the whole
-            /// struct, which resets the cache.
+            /// These lists are built on the first getter call and kept until Refresh drops them,
+            /// so anything added to the public lists afterwards is missing from them until then.
+            /// AddMonster and HandleSelection refresh them, and Clear replaces the whole struct.
             /// </summary>
             List<Sprite> _allSprites;
             List<Sprite> _floorSprites;
@@ -125,8 +125,8 @@ namespace Platformer
             }
 
             /// <summary>
-            /// Draw and update code relies on this combined list. It is frozen at its first call,
-            /// so call it only after generation is done.
+            /// Draw and update code relies on this combined list. It is kept from its first call
+            /// until Refresh, so call it only after generation is done.
             /// </summary>
             public List<Sprite> getAllSprites()
             {
@@ -276,6 +276,19 @@ namespace Platformer
                 // shares this cap; later roach spawns add nothing while the list is full.
                 if (monsters.Count < 30)
                     monsters.Add(monster);
+                // Boss floors add monsters during play, and players collide only with the
+                // combined lists.
+                Refresh();
+            }
+
+            public void Refresh()
+            {
+                _allSprites = null;
+                _floorSprites = null;
+                _monsterFloorSprites = null;
+                _coinableSprites = null;
+                _fallingSprites = null;
+                _creatureSprites = null;
             }
         }
 
@@ -594,6 +607,9 @@ namespace Platformer
 
                 selection.spriteToRemove = null;
             }
+
+            // Play collides against the combined lists, so they take in what was placed.
+            scene.Refresh();
         }
 
         public Rectangle GetFocus()
@@ -822,7 +838,8 @@ namespace Platformer
 
             for (int i = 0; i < scene.monsters.Count; i++)
             {
-                if (bossLevel && levelDifficulty == Difficulty.Normal)
+                // Past the third floor endTimerOn is set and there is no death line to index.
+                if (bossLevel && levelDifficulty == Difficulty.Normal && !endTimerOn)
                 {
                     if (scene.monsters[i].currentType == Monster.MonsterType.Cockroach)
                         if (scene.monsters[i].rectangle.X < cockroachDeathHeights[activeCockroachLayer] || scene.monsters[i].dead)
@@ -1449,8 +1466,7 @@ namespace Platformer
             if (!bossLevel && progress > 1) if (r.Next(100) <= 50)
             {
                 Flavour[] flavourArray = new Flavour[] { Flavour.Ascension, Flavour.Boing, Flavour.Egypt, Flavour.Factory, Flavour.Flip, Flavour.Hazardous, Flavour.Mobbed, Flavour.OnRails, Flavour.Slippy, Flavour.UnevenFooting };
-                // The lower bound of 1 means index 0 of the array is never chosen.
-                flavour = flavourArray[r.Next(1,flavourArray.Length)];
+                flavour = flavourArray[r.Next(flavourArray.Length)];
             }
 
             if (flavour == Flavour.Flip)
@@ -4654,7 +4670,7 @@ namespace Platformer
                         // Only sprites at least three tiles wide get monsters.
                         if (scene.sprites[i].rectangle.Width / (32 * 4) >= 3)
                         {
-                            bool unkillable = false;
+                            bool unkillable = r.Next(100) <= unkillableChance;
 
                             Monster m = null;
 

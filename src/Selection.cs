@@ -223,7 +223,7 @@ namespace Platformer
                     maxSubMode = 0;
                     break;
                 case SpriteType.Belt:
-                    maxSubMode = 2;
+                    maxSubMode = 1;
                     break;
                 case SpriteType.ZoomZone:
                     maxSubMode = 0;
@@ -238,7 +238,7 @@ namespace Platformer
                     maxSubMode = 2;
                     break;
                 case SpriteType.Teleport:
-                    maxSubMode = 4;
+                    maxSubMode = 3;
                     break;
                 case SpriteType.Metal:
                     maxSubMode = 0;
