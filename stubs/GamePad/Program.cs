@@ -2,6 +2,7 @@
 // plain script of timed presses and tilts, one per line: "<frame> <pad> <control> <value>".
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using Microsoft.Xna.Framework;
 
@@ -28,7 +29,7 @@ namespace Platformer.Stubs
         {
             foreach (string[] step in script)
                 if (int.Parse(step[0]) == frame)
-                    pads[int.Parse(step[1])].Set(step[2], float.Parse(step[3]));
+                    pads[int.Parse(step[1])].Set(step[2], float.Parse(step[3], CultureInfo.InvariantCulture));
             frame++;
             base.Update(gameTime);
         }

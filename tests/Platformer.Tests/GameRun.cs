@@ -28,8 +28,8 @@ namespace Platformer.Tests
         public GameRun(int padCount)
         {
             games.Add(game);
-            while (SDL_NumJoysticks() > 0)
-                SDL_JoystickDetachVirtual(0);
+            for (int i = SDL_NumJoysticks() - 1; i >= 0; i--)
+                SDL_JoystickDetachVirtual(i);
             pads = new VirtualPad[padCount];
             for (int i = 0; i < padCount; i++)
                 pads[i] = new VirtualPad();
