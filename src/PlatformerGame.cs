@@ -73,10 +73,11 @@ namespace Platformer
         }
 
         // Every list is filled in the same order, so the shared validTextures indices fit all four.
+        // Sprite goes first: the Level's decals go only on the ground texture, index 0.
         void LoadTextures(List<XTexture> list, string name)
         {
-            Button.InitTextures(list, Content, name);
             Sprite.InitTextures(list, Content, name);
+            Button.InitTextures(list, Content, name);
             Background.InitTextures(list, Content, name);
             Belt.InitTextures(list, Content, name);
             CheckPoint.InitTextures(list, Content, name);

@@ -1,3 +1,4 @@
+using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Xunit;
@@ -31,6 +32,16 @@ namespace Platformer.Tests
             Assert.Equal(2, run.level.scene.players.Count);
             Assert.Equal(PlayerIndex.Two, run.level.scene.players[1].playerIndex);
             Assert.Equal(5, run.level.scene.players[1].walkIndex);
+        }
+
+        [Fact]
+        public void NewGameLaysDecalsOnTheGround()
+        {
+            GameRun run = new GameRun(1);
+            run.NewGame();
+            // The tutorial's GenerateOverlapDecals and GenerateOnDecals lay these, on ground pieces only.
+            int[] laid = { 5, 6, 7, 9, 10, 12 };
+            Assert.Contains(run.level.scene.decals, d => laid.Any(i => d.texture.textureIndex == Decal.validTextures[i]));
         }
 
         [Fact]
