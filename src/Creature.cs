@@ -248,7 +248,10 @@ namespace Platformer
             if (_wasTouchingFloor && !_isTouchingFloor && jumpSpeed == 0)
                 fallenOffLedge = true;
             else if (_isTouchingFloor)
+            {
                 fallenOffLedge = false;
+                fallOffLedgeTimer = 0;
+            }
 
             _wasTouchingFloor = _isTouchingFloor;
 
@@ -440,6 +443,7 @@ namespace Platformer
                 forceJumpSpeed = 0;
                 forceJump = false;
                 jumpedOnce = true;
+                jumpedTwice = false;
                 singleJumpY = rectangle.Y;
                 forceJumpAnimation = true;
             }
@@ -766,7 +770,7 @@ namespace Platformer
             // preparing actualSpeed vector with the gravity motion
             rectangle.X += actualSpeed.X;
             // Rounds away from zero so that any nonzero speed moves at least one pixel per frame.
-            if ((fallSpeed - jumpSpeed) > 0.0)
+            if ((fallSpeed - jumpSpeed - climbSpeed) > 0.0)
                 actualSpeed.Y = (Int32)Math.Ceiling((fallSpeed - jumpSpeed - climbSpeed) * gameTime.ElapsedGameTime.Milliseconds);
             else
                 actualSpeed.Y = (Int32)Math.Floor((fallSpeed - jumpSpeed - climbSpeed) * gameTime.ElapsedGameTime.Milliseconds);

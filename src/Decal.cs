@@ -63,21 +63,21 @@ namespace Platformer
             list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Exit"), list.Count(), "images/Decal/Exit", new Point(128, 128)));
             validTextures[4] = list.Count - 1;
 
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal1"), list.Count(), "images/Decal/" + name + "_Decal1", new Point(64, 64)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal1"), list.Count(), "images/Decal/Grass_Decal1", new Point(64, 64)));
             validTextures[5] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal2"), list.Count(), "images/Decal/" + name + "_Decal2", new Point(64, 64)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal2"), list.Count(), "images/Decal/Grass_Decal2", new Point(64, 64)));
             validTextures[6] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal3"), list.Count(), "images/Decal/" + name + "_Decal3", new Point(64, 64)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Decal3"), list.Count(), "images/Decal/Grass_Decal3", new Point(64, 64)));
             validTextures[7] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_RockDecal"), list.Count(), "images/Decal/" + name + "_RockDecal", new Point(64, 64)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_RockDecal"), list.Count(), "images/Decal/Grass_RockDecal", new Point(64, 64)));
             validTextures[8] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Bush"), list.Count(), new Point(2, 1), 1, 1, "images/Decal/" + name + "_Bush", new Point(128, 104)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Bush"), list.Count(), new Point(2, 1), 1, 1, "images/Decal/Grass_Bush", new Point(128, 104)));
             validTextures[9] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Shrub"), list.Count(), "images/Decal/" + name + "_Shrub", new Point(128, 56)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Shrub"), list.Count(), "images/Decal/Grass_Shrub", new Point(128, 56)));
             validTextures[10] = list.Count - 1;
             list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Cloud"), list.Count(), new Point(2, 2), 3, 3, "images/Decal/Cloud", new Point(192, 128)));
             validTextures[11] = list.Count - 1;
-            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Pebble"), list.Count(), new Point(2, 1), 1, 1, "images/Decal/" + name + "_Pebble", new Point(96, 64)));
+            list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Grass_Pebble"), list.Count(), new Point(2, 1), 1, 1, "images/Decal/Grass_Pebble", new Point(96, 64)));
             validTextures[12] = list.Count - 1;
 
             list.Add(new XTexture(gameContent.Load<Texture2D>("images/Decal/Sand_Bush"), list.Count(), "images/Decal/Sand_Bush", new Point(120, 180)));

@@ -70,8 +70,7 @@ namespace Platformer
                     }
                 }
                 // Once activated, the 100 ms delay counts up and the fall starts on the frame it
-                // is reached; the timer is not reset here, so a second fall depends on the base
-                // class clearing it.
+                // is reached; the fall clears both, so the hazard can fall again once home.
                 if (this.activated && this.timer < this.delay)
                 {
                     this.timer += gameTime.ElapsedGameTime.Milliseconds;
@@ -79,6 +78,8 @@ namespace Platformer
                     {
                         soundBank.PlayCue(Library.Sprite.SoundEffects.Bad_Action_3);
                         this.goingDown = true;
+                        this.timer = 0;
+                        this.activated = false;
                     }
                 }
             }

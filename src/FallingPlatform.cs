@@ -138,6 +138,9 @@ namespace Platformer
                 {
                     downTime = 0;
                     waiting = false;
+                    // The wait after landing ends in the rise back home.
+                    if (rectangle.Y != initY)
+                        goingUp = true;
                 }
             }
         }

@@ -146,9 +146,8 @@ namespace Platformer
             };
 
             p = new Point(170,18);
-            // Anchored bottom-left: Y is bounds.Height minus the panel height, computed with the
-            // same column count of 2 although the panel is built with 3 columns.
-            panels.Add(new Panel(new Point(5, bounds.Height - Panel.GetPanelSize(2, buttons.Length, p).Y), 3, p, buttons, texture, buttonsFont, selection));
+            // Anchored bottom-left: Y is bounds.Height minus the panel height.
+            panels.Add(new Panel(new Point(5, bounds.Height - Panel.GetPanelSize(3, buttons.Length, p).Y), 3, p, buttons, texture, buttonsFont, selection));
             
         }
 

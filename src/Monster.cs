@@ -933,6 +933,7 @@ namespace Platformer
         
         public override void Walk(ref Level.allSprites scene, GameTime gameTime, SoundBank soundbank)
         {
+            double scale = 1;
             switch (currentType)
             {
                 case MonsterType.Pace:
@@ -961,9 +962,8 @@ namespace Platformer
                     if (frame > 8) { }
                     else
                     {
-                        // Divides speedScale by 4 on every frame where frame is 8 or lower, so the
-                        // worm slows down quickly and never regains speed here.
-                        this.speedScale /= 4;
+                        // While frame is 8 or lower the worm crawls at a quarter of its speed.
+                        scale /= 4;
                     }
                     break;
 
@@ -997,7 +997,7 @@ namespace Platformer
                     break;
             }
 
-            Walk(speedScale * direction, this.maxWalkSpeed);
+            Walk(speedScale * scale * direction, this.maxWalkSpeed);
         }
 
         /// <summary>

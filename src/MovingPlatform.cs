@@ -170,7 +170,8 @@ namespace Platformer
                 }
                 if (hasTouched)
                 {
-                    if ((rectangle.X > initPosition.X + limits.X || rectangle.X < initPosition.X - limits.X))
+                    if ((rectangle.X > initPosition.X + limits.X || rectangle.X < initPosition.X - limits.X) ||
+                        (rectangle.Y > initPosition.Y + limits.Y || rectangle.Y < initPosition.Y - limits.Y))
                     {
                         // Past the lower X limit, the platform snaps to it, parks, and waits for a
                         // new touch.
@@ -184,6 +185,9 @@ namespace Platformer
                             direction *= -1;
                     }
                 }
+                // Until a player touches it, the platform stays parked.
+                else
+                    direction = 0;
             }
             else
             {

@@ -52,13 +52,14 @@ namespace Platformer
                 buttons[i].Update(gameTime, selection);
         }
         /// <summary>
-        /// Integer division drops a partial last row; 7 buttons in 3 columns give height for 2
-        /// rows, not 3. Columns must be non-zero.
+        /// A partial last row counts as a row; 7 buttons in 3 columns give height for 3 rows.
+        /// Columns must be non-zero.
         /// </summary>
         public static Point GetPanelSize(int columns, int numButtons, Point buttonSize)
         {
+            int rows = (numButtons + columns - 1) / columns;
             return new Point(columns * buttonSize.X + columns * padding.X, 
-                numButtons / columns * buttonSize.Y + numButtons / columns * padding.Y);
+                rows * buttonSize.Y + rows * padding.Y);
         }
     }
 }

@@ -62,8 +62,7 @@ namespace Platformer
         }
 
         /// <summary>
-        /// Only particleTexture is added to the shared list; the blob textures are not added, so
-        /// validTextures[1..3] all hold the same index as validTextures[0].
+        /// The particle and the three blob textures join the shared list in validTextures[0..3].
         /// </summary>
         public static void InitTextures(List<XTexture> list, ContentManager gameContent, string name)
         {
@@ -75,14 +74,17 @@ namespace Platformer
 
             blob1Texture = new XTexture(gameContent.Load<Texture2D>("images/Particle/Blob"),
                 list.Count(), "images/Particle/Blob", new Point(48, 48));
+            list.Add(blob1Texture);
             validTextures[1] = list.Count() - 1;
 
             blob2Texture = new XTexture(gameContent.Load<Texture2D>("images/Particle/Blob2"),
                 list.Count(), "images/Particle/Blob2", new Point(48, 48));
+            list.Add(blob2Texture);
             validTextures[2] = list.Count() - 1;
 
             blob3Texture = new XTexture(gameContent.Load<Texture2D>("images/Particle/Blob3"),
                 list.Count(), "images/Particle/Blob3", new Point(48, 48));
+            list.Add(blob3Texture);
             validTextures[3] = list.Count() - 1;
         }
         #endregion

@@ -487,8 +487,10 @@ namespace Platformer
                     else p.Say("[PRESS Y]");
                     return;
                 }
-                // Say("") still sets speaking, so an empty message counts as shown for 400 ms.
-                p.Say("");
+                // Only the prompt is cleared. Say("") still sets speaking, so an empty message
+                // counts as shown for 400 ms.
+                if (p.message == "[PRESS Y]")
+                    p.Say("");
             }
         }
 
@@ -629,7 +631,9 @@ namespace Platformer
                 if (texture.textureIndex == textures[walkIndex].textureIndex)
                 {
                     if (currentState.Buttons.RightShoulder == ButtonState.Pressed) texture.fps = texture.fastFPS;
-                    else texture.fps = 80;
+                    // Walking plays at half the run rate: 80 for the first character, 60 for
+                    // the others.
+                    else texture.fps = texture.fastFPS / 2;
                 }
                 // The jump animation always advances. Walk advances only with stick input on open
                 // floor, and the slide and ambient animations advance while they are active.

@@ -522,14 +522,12 @@ namespace Platformer
 
         public void SnapTextureToRectangleX()
         {
-            // Integer division happens before assignment, so any rectangle narrower than the
-            // texture gives textureScale 0.
-            textureScale = rectangle.Width / texture.getTexture().Bounds.Width;
+            textureScale = (double)rectangle.Width / texture.getTexture().Bounds.Width;
         }
 
         public void SnapTextureToRectangleY()
         {
-            textureScale = rectangle.Height / texture.getTexture().Bounds.Height;
+            textureScale = (double)rectangle.Height / texture.getTexture().Bounds.Height;
         }
 
         public void RepeatX()

@@ -131,7 +131,7 @@ namespace Platformer
             //draw the text
             if (!this.hide)
                 spriteBatch.DrawString(spriteFont, words, this.drawTest,
-                    Color.White, 0.0f, new Vector2(0.0f, 0.0f), (float)this.scale, SpriteEffects.None, layer);
+                    Color.White, 0.0f, new Vector2(0.0f, 0.0f), (float)this.scale, SpriteEffects.None, GetScaledLayer());
         }
         #endregion
     }

@@ -79,8 +79,8 @@ namespace Platformer
                     }
 
 
-                    // timer keeps running across updates once touched; for a non-fader it is never
-                    // reset here.
+                    // timer keeps running across updates once touched; a fall clears the touch and
+                    // the timer, so once home the platform waits for the next player.
                     if (hasTouched)
                     {
                         timer += gameTime.ElapsedGameTime.Milliseconds;
@@ -89,6 +89,8 @@ namespace Platformer
                             if (timer >= delay && !goingDown)
                             {
                                 goingDown = true;
+                                hasTouched = false;
+                                timer = 0;
                             }
                         }
                         else

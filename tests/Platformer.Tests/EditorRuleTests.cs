@@ -149,7 +149,7 @@ namespace Platformer.Tests
         [Fact]
         public void PanelsLayButtonsOutRowByRow()
         {
-            Assert.Equal(new Point(350, 69), Panel.GetPanelSize(2, 7, new Point(170, 18)));
+            Assert.Equal(new Point(350, 92), Panel.GetPanelSize(2, 7, new Point(170, 18)));
             Assert.Equal(new Point(525, 23), Panel.GetPanelSize(3, 3, new Point(170, 18)));
 
             Button.Type[] types = { Button.Type.Blank, Button.Type.Blank, Button.Type.Blank };

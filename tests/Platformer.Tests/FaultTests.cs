@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Xunit;
@@ -10,6 +12,12 @@ namespace Platformer.Tests
     public class FaultTests
     {
         GameRun run = new GameRun(1);
+        GameTime frame = new GameTime(TimeSpan.Zero, TimeSpan.FromMilliseconds(16));
+
+        XTexture Ground()
+        {
+            return run.level.scene.sprites[0].texture;
+        }
 
         [Fact]
         public void NormalBossCanBeFinishedFloorByFloor()
@@ -111,6 +119,106 @@ namespace Platformer.Tests
             run.level.scene.monsters.Clear();
             generate.Invoke(run.level, new object[] { 100, -1 });
             Assert.All(run.level.scene.monsters, m => Assert.False(m.unkillable));
+        }
+
+        [Fact]
+        public void FallenPlatformsRiseHomeAndWaitForTheNextTrigger()
+        {
+            run.NewGame();
+            Level.allSprites scene = new Level.allSprites(true);
+            scene.sprites.Add(new Sprite(new Point(-500, 1000), new Point(2000, 128), Ground(), false));
+            FallingHazard hazard = new FallingHazard(new Point(0, 0), new Point(128, 128), Ground());
+            Player p = run.level.scene.players[0];
+            scene.players.Add(p);
+
+            for (int pass = 0; pass < 2; pass++)
+            {
+                p.rectangle.Location = new Point(10, 500);
+                for (int i = 0; i < 20 && !hazard.goingDown; i++)
+                    hazard.Update(frame, ref scene, run.game.soundBank);
+                Assert.True(hazard.goingDown, "fall " + pass);
+
+                p.rectangle.X = 5000;
+                for (int i = 0; i < 400; i++)
+                    hazard.Update(frame, ref scene, run.game.soundBank);
+                Assert.Equal(0, hazard.rectangle.Y);
+            }
+
+            // A touch faller that has come home stays there until it is stood on again.
+            TouchFaller faller = new TouchFaller(new Point(0, 0), new Point(128, 128), Ground());
+            p.rectangle.Location = new Point(10, 0);
+            p.rectangle.Y -= p.GetCollisionRectangle().Bottom - 2;
+            for (int i = 0; i < 40 && !faller.goingDown; i++)
+                faller.Update(frame, ref scene, run.game.soundBank);
+            Assert.True(faller.goingDown);
+            p.rectangle.X = 5000;
+            for (int i = 0; i < 400; i++)
+                faller.Update(frame, ref scene, run.game.soundBank);
+            Assert.Equal(0, faller.rectangle.Y);
+            Assert.False(faller.goingDown);
+        }
+
+        [Fact]
+        public void WormKeepsCrawling()
+        {
+            run.NewGame();
+            Level.allSprites scene = new Level.allSprites(true);
+            scene.sprites.Add(new Sprite(new Point(-2000, 200), new Point(4000, 128), Ground(), false));
+            Monster worm = new Monster(new Point(0, 100), new Point(100, 100), Ground(), Monster.MonsterType.Worm, new Random(1));
+            scene.AddMonster(worm);
+            for (int i = 0; i < 30; i++)
+                worm.Update(frame, ref scene, run.game.window, run.game.soundBank);
+            // Its first frames crawl at a quarter of the default speedScale, 0.3.
+            Assert.Equal(worm.maxWalkSpeed * 0.3 / 4, Math.Abs(worm.speed), 6);
+        }
+
+        [Fact]
+        public void TouchPlatformsWaitForATouchAndTurnAtEveryLimit()
+        {
+            run.NewGame();
+            List<Player> players = new List<Player> { new Player() };
+
+            // Made in the editor: the flag is set on a platform that is already moving.
+            MovingPlatform waiting = new MovingPlatform(new Point(0, 0), new Point(128, 32), Ground(), 0.5f, new Point(200, 0));
+            waiting.hasToBeTouching = true;
+            for (int i = 0; i < 30; i++)
+                waiting.Update(frame, players);
+            Assert.Equal(new Point(0, 0), waiting.rectangle.Location);
+
+            MovingPlatform lift = new MovingPlatform(new Point(0, 0), new Point(128, 32), Ground(), 0.5f, new Point(0, 200));
+            lift.hasToBeTouching = true;
+            lift.direction = 0;
+            players[0].floors.Add(lift);
+            lift.Update(frame, players);
+            players[0].floors.Clear();
+            // Touched, it goes up and down between its limits, one 8-pixel step past each at most.
+            for (int i = 0; i < 300; i++)
+            {
+                lift.Update(frame, players);
+                Assert.InRange(lift.rectangle.Y, -200 - 8, 200 + 8);
+            }
+        }
+
+        [Fact]
+        public void TexturesSnapToRectanglesOfAnySize()
+        {
+            run.NewGame();
+            Sprite piece = new Sprite(Point.Zero, Point.Zero, Ground(), false);
+            Rectangle bounds = Ground().getTexture().Bounds;
+            piece.rectangle.Size = new Point(bounds.Width * 3 / 2, bounds.Height / 2);
+            piece.SnapTextureToRectangleX();
+            Assert.Equal(1.5, piece.textureScale, 6);
+            piece.SnapTextureToRectangleY();
+            Assert.Equal(0.5, piece.textureScale, 6);
+        }
+
+        [Fact]
+        public void ParticleSlotsHoldTheBlobTextures()
+        {
+            List<XTexture> textures = GameRun.Field<List<XTexture>>(run.game, "texturesGrass");
+            Assert.Equal("images/Particle/Blob", textures[Particle.validTextures[1]].name);
+            Assert.Equal("images/Particle/Blob2", textures[Particle.validTextures[2]].name);
+            Assert.Equal("images/Particle/Blob3", textures[Particle.validTextures[3]].name);
         }
     }
 }
