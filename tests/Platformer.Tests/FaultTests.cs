@@ -107,8 +107,13 @@ namespace Platformer.Tests
         public void UnkillableMonstersComeAtTheirChance()
         {
             run.NewGame();
-            run.level.progress = 11;
-            run.game.GenerateLevel(Level.LastMissionType.Success);
+            // Some levels have no piece wide and free enough for a monster, so one that has is built.
+            do
+            {
+                run.level.progress = 11;
+                run.game.GenerateLevel(Level.LastMissionType.Success);
+            }
+            while (!run.level.scene.sprites.Exists(s => !s.restrictedMonster && !s.hasHazard && s.rectangle.Width >= 3 * 128));
             MethodInfo generate = typeof(Level).GetMethod("GenerateGlobalMonsters", BindingFlags.NonPublic | BindingFlags.Instance);
 
             run.level.scene.monsters.Clear();

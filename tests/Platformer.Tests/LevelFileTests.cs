@@ -23,8 +23,13 @@ namespace Platformer.Tests
         public void SavedLevelLoadsBackAndPlays()
         {
             run.OpenEditor();
-            run.level.progress = 11;
-            run.game.GenerateLevel(Level.LastMissionType.Success);
+            // Some levels have no monster, and the file is to carry one.
+            do
+            {
+                run.level.progress = 11;
+                run.game.GenerateLevel(Level.LastMissionType.Success);
+            }
+            while (run.level.scene.monsters.Count == 0);
             ToSlot(3);
             run.Click(Button.Type.SaveLevel);
             Assert.True(File.Exists(run.game.LevelPath()));
@@ -81,7 +86,9 @@ namespace Platformer.Tests
             int count = run.level.scene.sprites.Count;
             ToSlot(0);
             run.Press(0, "Back");
-            run.game.GenerateLevel(Level.LastMissionType.Success);
+            do
+                run.game.GenerateLevel(Level.LastMissionType.Success);
+            while (run.level.scene.sprites.Count == count);
 
             Player p = run.level.scene.players[0];
             Teleport door = new Teleport(new Point(p.rectangle.X - 10, p.rectangle.Bottom - 15), new Point(128, 128), p.texture, Teleport.TeleportType.ChangeLevel);
