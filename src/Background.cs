@@ -19,7 +19,7 @@ namespace Platformer
         public static int[] validTextures;
         #endregion
 
-        #region Contructors
+        #region Constructors
         public Background() : base()
         {
             this.scrollScale = 0.5;

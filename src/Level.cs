@@ -1492,8 +1492,8 @@ namespace Platformer
 					else if (i == 3) index = PlayerIndex.Four;
 
 					// Players spawn 230 units above the start block so they drop onto it.
-					Player player1 = new Player(new Point(currentPoint.X, currentPoint.Y - 230), Player.playerTextures[chosenPlayerTextureIndices[i]].size, index, chosenPlayerTextureIndices[i], chosenPlayer[i], r);
-					scene.players.Add(player1);
+					Player player = new Player(new Point(currentPoint.X, currentPoint.Y - 230), Player.playerTextures[chosenPlayerTextureIndices[i]].size, index, chosenPlayerTextureIndices[i], chosenPlayer[i], r);
+					scene.players.Add(player);
 				}
             }
 
@@ -1570,7 +1570,7 @@ namespace Platformer
 
                     //Determine what unit to pick
                     List<UnitNames> odds = null;
-                    Difficulty levelDifficultyWeignted = Difficulty.Hard;
+                    Difficulty levelDifficultyWeighted = Difficulty.Hard;
                     
                     // The weighted pick depends on the tier. Easy gives 70% Easy, 25% Normal and
                     // 5% Hard. Normal gives 30/50/20. Hard gives 10/30/60. The remainder always
@@ -1581,31 +1581,31 @@ namespace Platformer
                     {
                         case Difficulty.Easy: //EASY
                             if (diffOdds < 70) //70
-                            levelDifficultyWeignted = Difficulty.Easy;
+                            levelDifficultyWeighted = Difficulty.Easy;
                             else if (diffOdds >= 70 && diffOdds < 95) //25
-                                levelDifficultyWeignted = Difficulty.Normal;
+                                levelDifficultyWeighted = Difficulty.Normal;
                             break;
 
                         case Difficulty.Normal: //NORMAL
                             if (diffOdds < 30) //30
-                                levelDifficultyWeignted = Difficulty.Easy;
+                                levelDifficultyWeighted = Difficulty.Easy;
                             else if (diffOdds >= 30 && diffOdds < 80) //50
-                                levelDifficultyWeignted = Difficulty.Normal;
+                                levelDifficultyWeighted = Difficulty.Normal;
                             break;
                             
                         case Difficulty.Hard: //HARD
                             if (diffOdds < 10) //10
-                                levelDifficultyWeignted = Difficulty.Easy;
+                                levelDifficultyWeighted = Difficulty.Easy;
                             else if (diffOdds >= 10 && diffOdds < 40) //30
-                                levelDifficultyWeignted = Difficulty.Normal;
+                                levelDifficultyWeighted = Difficulty.Normal;
                             break;
                     }
 
 
                     if (flavour == Flavour.None)
-                        odds = GetDifficultyOdds(levelDifficultyWeignted);
+                        odds = GetDifficultyOdds(levelDifficultyWeighted);
                     else
-                        odds = GetFlavourOdds(flavour, levelDifficultyWeignted);
+                        odds = GetFlavourOdds(flavour, levelDifficultyWeighted);
                         
                     //Evaluate
                     int index = r.Next(odds.Count);
@@ -1727,9 +1727,9 @@ namespace Platformer
                 end.restrictedMonster = true;
 				scene.sprites.Add(end);
 
-                Decal cheese = new Decal(new Point(currentPoint.X, currentPoint.Y - 128 + 32 + 16), textures[Decal.validTextures[4]].size, textures[Decal.validTextures[4]]);
-                cheese.currentType = Decal.DecalType.Front;
-                scene.decals.Add(cheese);
+                Decal exitDecal = new Decal(new Point(currentPoint.X, currentPoint.Y - 128 + 32 + 16), textures[Decal.validTextures[4]].size, textures[Decal.validTextures[4]]);
+                exitDecal.currentType = Decal.DecalType.Front;
+                scene.decals.Add(exitDecal);
 
                 //Spawn hazards, thwumpers, monsters and coins
                 int hazardsPercent = 0;
@@ -2169,21 +2169,21 @@ namespace Platformer
 
         private void GenerateSingleJumpChallenge(bool up)
         {
-            int jumpSpibanForEachLevel = 0;
+            int projectileChanceForEachLevel = 0;
             double projectileSpeed = 0;
 
             switch (levelDifficulty)
             {
                 case Difficulty.Easy:
-                    jumpSpibanForEachLevel = 30;
+                    projectileChanceForEachLevel = 30;
                     projectileSpeed = r.NextDouble() * 1.0 + 0.5;
                     break;
                 case Difficulty.Normal:
-                    jumpSpibanForEachLevel = 50;
+                    projectileChanceForEachLevel = 50;
                     projectileSpeed = r.NextDouble() * 1.0 + 1.5;
                     break;
                 case Difficulty.Hard:
-                    jumpSpibanForEachLevel = 90;
+                    projectileChanceForEachLevel = 90;
                     projectileSpeed = r.NextDouble() * 1.0 + 2.5;
                     break;
             }
@@ -2207,7 +2207,7 @@ namespace Platformer
 
             // A projectile is placed 31, 51 or 91 times in 100 by tier, since the test passes for
             // 0..limit.
-            if (!(r.Next(100) > jumpSpibanForEachLevel))
+            if (!(r.Next(100) > projectileChanceForEachLevel))
             {
                 //add projectile
                 Projectile projectile = new Projectile(new Point(currentPoint.X + (jump / 2 - 45), startY),
@@ -2493,10 +2493,10 @@ namespace Platformer
                 for (int hazardX = inv.rectangle.X + 2 * 32 - 20 + 4 * 32; hazardX <= inv.rectangle.X + inv.rectangle.Width - 4 * 32; hazardX += 4 * 32 * 2)
                 {
                     GenerateColor(baseColour);
-                    Hazard startDecal = new Hazard(new Point(hazardX, currentPoint.Y - 32 * 32), new Point(40, 80), textures[Hazard.validTextures[0]]);
-                    startDecal.FlipTextureVert();
-                    startDecal.restrictedCoin = true;
-                    scene.hazards.Add(startDecal);
+                    Hazard hazard = new Hazard(new Point(hazardX, currentPoint.Y - 32 * 32), new Point(40, 80), textures[Hazard.validTextures[0]]);
+                    hazard.FlipTextureVert();
+                    hazard.restrictedCoin = true;
+                    scene.hazards.Add(hazard);
                 }
             }
 
@@ -2897,10 +2897,10 @@ namespace Platformer
             // right edge.
             for (int hazardX = inv.rectangle.X + 2 * 32 - 20; hazardX <= inv.rectangle.X + inv.rectangle.Width; hazardX += 4 * 32)
             {
-                Hazard startDecal = new Hazard(new Point(hazardX, currentPoint.Y - 32 * 32), textures[Hazard.validTextures[0]].size, textures[Hazard.validTextures[0]]);
-                startDecal.FlipTextureVert();
-                startDecal.restrictedCoin = true;
-                scene.hazards.Add(startDecal);
+                Hazard hazard = new Hazard(new Point(hazardX, currentPoint.Y - 32 * 32), textures[Hazard.validTextures[0]].size, textures[Hazard.validTextures[0]]);
+                hazard.FlipTextureVert();
+                hazard.restrictedCoin = true;
+                scene.hazards.Add(hazard);
             }
 
             currentPoint.X += 4 * 32 * slamWidth;
@@ -3283,8 +3283,8 @@ namespace Platformer
                     break;
 
                 case Difficulty.Hard:
-                    int boobaBoss = r.Next(0, scene.players.Count);
-                    scene.players[boobaBoss].Say(scene.players[boobaBoss].Dialogue(Player.DialogueType.Flee, true));
+                    int speaker = r.Next(0, scene.players.Count);
+                    scene.players[speaker].Say(scene.players[speaker].Dialogue(Player.DialogueType.Flee, true));
 
                     int height = 20;
                     int pillarSpace = 16;
@@ -4068,9 +4068,9 @@ namespace Platformer
                     }
                     else
                     {
-                        Hazard temp = new Hazard(new Point(currentPoint.X + (int)(length * 128) - 80, currentPoint.Y - (height * 128) + h), textures[Hazard.validTextures[2]].size, textures[Hazard.validTextures[2]]);
-                        temp.FlipTextureHorz();
-                        scene.hazards.Add(temp);
+                        Hazard hazard = new Hazard(new Point(currentPoint.X + (int)(length * 128) - 80, currentPoint.Y - (height * 128) + h), textures[Hazard.validTextures[2]].size, textures[Hazard.validTextures[2]]);
+                        hazard.FlipTextureHorz();
+                        scene.hazards.Add(hazard);
                     }
                     pattern++;
                 }
@@ -4792,17 +4792,17 @@ namespace Platformer
             int hazardCount = sprite.rectangle.Width / (32 * 4) - 1;
 
             // A roll of 3 in 4 makes the whole row retractable with one shared start delay.
-            int typePuss = r.Next(4); //0,1,2 normal hazards //3 retractable hazards
+            int hazardRoll = r.Next(4); //0,1,2 normal hazards //3 retractable hazards
 
             if (noRetractables)
-                typePuss = 0;
+                hazardRoll = 0;
 
             int type = 0; // normal hazard = 0 retractable hazard small = 1
-            if (typePuss == 3)
+            if (hazardRoll == 3)
                 type = 1;
             int retractableTimerStart = r.Next(1, 10) * 100; // miliseconds start 
 
-            Point startDecal = new Point(sprite.rectangle.X + 128 + 2 * 32 - 20, sprite.rectangle.Y - 79);
+            Point hazardPosition = new Point(sprite.rectangle.X + 128 + 2 * 32 - 20, sprite.rectangle.Y - 79);
 
             // Rows longer than 7 slots are capped by tier and centred on the block.
             if (hazardCount > 7)
@@ -4821,44 +4821,44 @@ namespace Platformer
                         hazardCount = r.Next(4, 7);
                         break;
                 }
-                startDecal.X += ((tempHazardCount - hazardCount) / 2) * 32 * 4;
+                hazardPosition.X += ((tempHazardCount - hazardCount) / 2) * 32 * 4;
             }
 
             // Blocks of one or two tiles start a tile further left and place count+1 spikes, so
             // even a single tile gets one.
             if (hazardCount <= 1)
             {
-                startDecal.X -= 32 * 4;
+                hazardPosition.X -= 32 * 4;
                 for (int i = 0; i < hazardCount + 1; i++)
                 {
-                    Hazard tempDecal = new Hazard(startDecal, textures[Hazard.validTextures[type]].size, textures[Hazard.validTextures[type]]);
-                    if (typePuss == 3)
+                    Hazard hazard = new Hazard(hazardPosition, textures[Hazard.validTextures[type]].size, textures[Hazard.validTextures[type]]);
+                    if (hazardRoll == 3)
                     {
-                        tempDecal.retractable = true;
-                        tempDecal.waitTime = retractableTimerStart;
+                        hazard.retractable = true;
+                        hazard.waitTime = retractableTimerStart;
                     }
                     if (sprite.incHazardChance)
-                        tempDecal.restrictedCoin = true;
+                        hazard.restrictedCoin = true;
                     sprite.hasHazard = true;
-                    scene.hazards.Add(tempDecal);
-                    startDecal.X += 32 * 4;
+                    scene.hazards.Add(hazard);
+                    hazardPosition.X += 32 * 4;
                 }
             }
             else
             {
                 for (int i = 0; i < hazardCount - 1; i++)
                 {
-                    Hazard tempDecal = new Hazard(startDecal, textures[Hazard.validTextures[type]].size, textures[Hazard.validTextures[type]]);
-                    if (typePuss == 3)
+                    Hazard hazard = new Hazard(hazardPosition, textures[Hazard.validTextures[type]].size, textures[Hazard.validTextures[type]]);
+                    if (hazardRoll == 3)
                     {
-                        tempDecal.retractable = true;
-                        tempDecal.waitTime = retractableTimerStart;
+                        hazard.retractable = true;
+                        hazard.waitTime = retractableTimerStart;
                     }
                     if (sprite.incHazardChance)
-                        tempDecal.restrictedCoin = true;
+                        hazard.restrictedCoin = true;
                     sprite.hasHazard = true;
-                    scene.hazards.Add(tempDecal);
-                    startDecal.X += 32 * 4;
+                    scene.hazards.Add(hazard);
+                    hazardPosition.X += 32 * 4;
                 }
             }
         }

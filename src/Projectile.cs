@@ -52,7 +52,7 @@ namespace Platformer
         private bool notStarted = true;
         #endregion
 
-        #region Contructors
+        #region Constructors
 
         public Projectile()
         {
