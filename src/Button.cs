@@ -494,11 +494,11 @@ namespace Platformer
             switch (currentType)
             {
                 case Type.ChangeNudgeMode:
-                    // Cycles through the first three enum values. Once past 2 it goes back to Off,
-                    // so 0, 1, 2, 0 and so on.
+                    // Cycles through the three enum values. Once past Ten it goes back to Off, so
+                    // Off, One, Ten, Off and so on.
                     selection.currentNudgeMode = selection.currentNudgeMode + 1;
 
-                    if ((int)selection.currentNudgeMode > 2)
+                    if (selection.currentNudgeMode > Selection.NudgeMode.Ten)
                         selection.currentNudgeMode = Selection.NudgeMode.Off;
 
                     break;
@@ -511,9 +511,9 @@ namespace Platformer
 
                     selection.currentMode = selection.currentMode + 1;
 
-                    // Only two modes take part in the cycle: past 1 it returns to Pick, which then
-                    // also forces move mode on.
-                    if ((int)selection.currentMode > 1)
+                    // Only two modes take part in the cycle: past Place it returns to Pick, which
+                    // then also forces move mode on.
+                    if (selection.currentMode > Selection.Mode.Place)
                         selection.currentMode = Selection.Mode.Pick;
 
                     if (selection.currentMode == Selection.Mode.Pick)

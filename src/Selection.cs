@@ -315,9 +315,9 @@ namespace Platformer
         public void ChangeTypeUp()
         {
             selectedSpriteType += 1;
-            // Type 18 is Metal, the last enum value. Stepping past it wraps back to Sprite, so
-            // this bound must move if SpriteType grows.
-            if ((int)selectedSpriteType > 18)
+            // Stepping past Metal, the last enum value, wraps back to Sprite, so this bound must
+            // move if SpriteType grows.
+            if (selectedSpriteType > SpriteType.Metal)
                 selectedSpriteType = SpriteType.Sprite;
             ChangeSpriteType();
             // The texture must be reset after the type change, because each type carries its own
@@ -351,7 +351,7 @@ namespace Platformer
                         break;
                     case 1://Type
                         ((Sproingy)currentSprite).currentType += 1;
-                        if ((int)((Sproingy)currentSprite).currentType > 2)
+                        if (((Sproingy)currentSprite).currentType > Sproingy.SproingyType.Right)
                             ((Sproingy)currentSprite).currentType = Sproingy.SproingyType.Floor;
                         break;
 
@@ -371,7 +371,7 @@ namespace Platformer
                         break;
                     case 2://Type
                         ((Projectile)currentSprite).currentType += 1;
-                        if ((int)((Projectile)currentSprite).currentType > 2)
+                        if (((Projectile)currentSprite).currentType > Projectile.Type.Monster)
                             ((Projectile)currentSprite).currentType = Projectile.Type.Horz;
                         break;
 
@@ -380,9 +380,9 @@ namespace Platformer
             else if (currentSprite is Text)
             {
                 ((Text)currentSprite).textenum += 1;
-                // Text messages wrap after index 3. SetWords is called after the wrap so the
+                // Text messages wrap after TrainRunJump. SetWords is called after the wrap so the
                 // displayed words match the new value.
-                if ((int)((Text)currentSprite).textenum > 3)
+                if (((Text)currentSprite).textenum > Text.TextMessage.TrainRunJump)
                     ((Text)currentSprite).textenum = Text.TextMessage.TrainSingleJump;
                 ((Text)currentSprite).SetWords();
             }
@@ -390,8 +390,8 @@ namespace Platformer
             {
                 ((Player)currentSprite).playerIndex += 1;
                 // The player index cycles through PlayerIndex values 0 to 3 and wraps to One.
-                if ((int)((Player)currentSprite).playerIndex > 3)
-                    ((Player)currentSprite).playerIndex = 0;
+                if (((Player)currentSprite).playerIndex > PlayerIndex.Four)
+                    ((Player)currentSprite).playerIndex = PlayerIndex.One;
             }
             else if (currentSprite is ZoomZone)
             {
@@ -404,7 +404,7 @@ namespace Platformer
             else if (currentSprite is Decal)
             {
                 ((Decal)currentSprite).currentType += 1;
-                if ((int)((Decal)currentSprite).currentType > 1)
+                if (((Decal)currentSprite).currentType > Decal.DecalType.Front)
                     ((Decal)currentSprite).currentType = Decal.DecalType.Front;
             }
             else if (currentSprite is Monster)
@@ -413,7 +413,7 @@ namespace Platformer
                 {
                     case 0://Type
                         ((Monster)currentSprite).currentType += 1;
-                        if ((int)((Monster)currentSprite).currentType > 2)
+                        if (((Monster)currentSprite).currentType > Monster.MonsterType.StillJump)
                             ((Monster)currentSprite).currentType = Monster.MonsterType.Pace;
                         break;
                     case 1://SpeedScale
@@ -453,7 +453,7 @@ namespace Platformer
                         break;
                     case 3://Start
                         ((MovingPlatform)currentSprite).currType += 1;
-                        if ((int)((MovingPlatform)currentSprite).currType > 2)
+                        if (((MovingPlatform)currentSprite).currType > MovingPlatform.PosType.End)
                             ((MovingPlatform)currentSprite).currType = MovingPlatform.PosType.Start;
                         ((MovingPlatform)currentSprite).SetStartPosition();
                         break;
@@ -469,7 +469,7 @@ namespace Platformer
                 {
                     case 0://Direction
                         ((Belt)currentSprite).currentType += 1;
-                        if ((int)((Belt)currentSprite).currentType > 1)
+                        if (((Belt)currentSprite).currentType > Belt.BeltType.Right)
                             ((Belt)currentSprite).currentType = Belt.BeltType.Left;
                         break;
                     case 1:
@@ -493,7 +493,7 @@ namespace Platformer
                         break;
                     case 2:
                         ((Teleport)currentSprite).currentType += 1;
-                        if ((int)((Teleport)currentSprite).currentType > 1)
+                        if (((Teleport)currentSprite).currentType > Teleport.TeleportType.ChangeLevel)
                             ((Teleport)currentSprite).currentType = Teleport.TeleportType.ChangePosition;
                         break;
                     case 3:
