@@ -114,10 +114,10 @@ namespace Platformer
 
             // Padded by half a window each side because the limits clamp the camera centre, not
             // its edge.
-            topLeftLimit.X -= (int)(window.Width / 2);
-            bottomRightLimit.X += (int)(window.Width / 2);
-            topLeftLimit.Y -= (int)(window.Height / 2);
-            bottomRightLimit.Y += (int)(window.Height / 2);
+            topLeftLimit.X -= window.Width / 2;
+            bottomRightLimit.X += window.Width / 2;
+            topLeftLimit.Y -= window.Height / 2;
+            bottomRightLimit.Y += window.Height / 2;
 
             return new Rectangle(topLeftLimit.X, topLeftLimit.Y, bottomRightLimit.X - topLeftLimit.X, bottomRightLimit.Y - topLeftLimit.Y);
         }

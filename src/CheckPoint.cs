@@ -51,7 +51,7 @@ namespace Platformer
         }
         public override float GetScaledLayer()
         {
-            return (float)layer / 10.0f;
+            return layer / 10.0f;
         }
         public void Update(GameTime gameTime, List<Player> players, SoundBank soundbank, ref float timer)
         {

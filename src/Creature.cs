@@ -763,9 +763,9 @@ namespace Platformer
 
             // preparing actualSpeed vector with the inherited speed
             if (speed + skipSpeed + platformSpeedX > 0.0)
-                actualSpeed.X = (Int32)Math.Ceiling(((speed + skipSpeed + platformSpeedX) * (double)gameTime.ElapsedGameTime.Milliseconds));
+                actualSpeed.X = (Int32)Math.Ceiling(((speed + skipSpeed + platformSpeedX) * gameTime.ElapsedGameTime.Milliseconds));
             else
-                actualSpeed.X = (Int32)Math.Floor(((speed + skipSpeed + platformSpeedX) * (double)gameTime.ElapsedGameTime.Milliseconds));
+                actualSpeed.X = (Int32)Math.Floor(((speed + skipSpeed + platformSpeedX) * gameTime.ElapsedGameTime.Milliseconds));
 
             // preparing actualSpeed vector with the gravity motion
             rectangle.X += actualSpeed.X;

@@ -677,10 +677,10 @@ namespace Platformer
                 // The view half-size is divided by the camera scale and the cloud's scroll scale.
                 // For example, a 1280-wide window at scale 0.5 and scroll scale 0.9 gives
                 // 1280/(2·0.5·0.9) ≈ 1422 units each side of the focus centre.
-                leftMostCloud = (int)(focusX.X + focusX.Width / 2 - cloud.rectangle.Width - (int)((float)window.Width / (2 * camera.scale * cloud.scrollScale)));
-                rightMostCloud = (int)(focusX.X + focusX.Width / 2 + cloud.rectangle.Width + (int)((float)window.Width / (2 * camera.scale * cloud.scrollScale)));
-                topMostCloud = (int)(focusX.Y + focusX.Height / 2 - (int)((float)window.Height / (2 * camera.scale * cloud.scrollScale)));
-                bottomMostCloud = (int)(focusX.Y + focusX.Height / 2 - cloud.rectangle.Height + (int)((float)window.Height / (2 * camera.scale * cloud.scrollScale)));
+                leftMostCloud = focusX.X + focusX.Width / 2 - cloud.rectangle.Width - (int)(window.Width / (2 * camera.scale * cloud.scrollScale));
+                rightMostCloud = focusX.X + focusX.Width / 2 + cloud.rectangle.Width + (int)(window.Width / (2 * camera.scale * cloud.scrollScale));
+                topMostCloud = focusX.Y + focusX.Height / 2 - (int)(window.Height / (2 * camera.scale * cloud.scrollScale));
+                bottomMostCloud = focusX.Y + focusX.Height / 2 - cloud.rectangle.Height + (int)(window.Height / (2 * camera.scale * cloud.scrollScale));
 
                 // Acts as if the platform was in the middle.
                 bottomMostCloud = bottomMostCloud - ((bottomMostCloud - topMostCloud) * 3 / 4);
@@ -2565,7 +2565,7 @@ namespace Platformer
             int thwumperOffset;
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
             scene.sprites[scene.sprites.Count - 1].restrictedThwumper = true;
             scene.sprites[scene.sprites.Count - 1].restricted = true;
 
@@ -2641,7 +2641,7 @@ namespace Platformer
 
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
             scene.sprites[scene.sprites.Count - 1].restrictedThwumper = true;
             scene.sprites[scene.sprites.Count - 1].restricted = true;
         }
@@ -2680,7 +2680,7 @@ namespace Platformer
             Point left = new Point(10000000, 10000000);
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
 
             if (scene.sprites[scene.sprites.Count - 1].rectangle.X < left.X)
                 left.X = scene.sprites[scene.sprites.Count - 1].rectangle.X;
@@ -2720,7 +2720,7 @@ namespace Platformer
             }
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
 
             if (scene.sprites[scene.sprites.Count - 1].rectangle.X < left.X)
                 left.X = scene.sprites[scene.sprites.Count - 1].rectangle.X;
@@ -2760,7 +2760,7 @@ namespace Platformer
             }
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
             GenerateColor(baseColour);
             Sproingy sproingy = new Sproingy(new Point(currentPoint.X, (currentPoint.Y - 32 * 4 + 24)), textures[Sproingy.validTextures[0]].size, textures[Sproingy.validTextures[0]], 1.5, Sproingy.SproingyType.Floor);
             sproingy.RepeatX(sproingyTake);
@@ -2796,7 +2796,7 @@ namespace Platformer
             currentPoint.X += (sproingyTake + 1) * (4 * 32);
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
         }
 
         private void GenerateSproingyCoinChallenge(int percentage)
@@ -2817,7 +2817,7 @@ namespace Platformer
                     break;
             }
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
 
             GenerateColor(baseColour);
             Sproingy sproingy = new Sproingy(new Point(currentPoint.X, currentPoint.Y), textures[Sproingy.validTextures[0]].size, textures[Sproingy.validTextures[0]], 2.2, Sproingy.SproingyType.Floor);
@@ -2853,7 +2853,7 @@ namespace Platformer
             currentPoint.X += 128 * (width + 1);
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
         }
 
         private void GenerateInvertedThwumperChallenge()
@@ -3533,7 +3533,7 @@ namespace Platformer
                     break;
             }
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
             GenerateColor(baseColour);
             Sprite tempSprite = new Sprite(new Point(currentPoint.X, currentPoint.Y), textures[Sprite.validTextures[0]].size, textures[Sprite.validTextures[0]], flavour == Flavour.Slippy);
             tempSprite.RepeatX(width);
@@ -3563,7 +3563,7 @@ namespace Platformer
             currentPoint.X += (width + 1) * (32 * 4);
 
             GenerateColor(baseColour);
-            RandomSprite((int)1);
+            RandomSprite(1);
         }
 
         private void GenerateBeltChallenge(bool row)
@@ -4105,7 +4105,7 @@ namespace Platformer
             //Hazards along the floor
             for (int h = 40; h < (128 * (length - 1)) - 40; h += 80)
             {
-                scene.hazards.Add(new Hazard(new Point((int)(currentPoint.X + h + (128)), currentPoint.Y - 80 + 8), textures[Hazard.validTextures[0]].size, textures[Hazard.validTextures[0]]));
+                scene.hazards.Add(new Hazard(new Point(currentPoint.X + h + 128, currentPoint.Y - 80 + 8), textures[Hazard.validTextures[0]].size, textures[Hazard.validTextures[0]]));
             }
 
             //Move to end and right platform

@@ -134,7 +134,7 @@ namespace Platformer
         {
             // The arguments are swapped, so the angle is measured from the Y axis: limits (3,4)
             // and compSpeed 5 give speed (3,4).
-            double angle = Math.Atan2((double)limits.X, (double)limits.Y);
+            double angle = Math.Atan2(limits.X, limits.Y);
             speed.X = (float)(compSpeed * Math.Sin(angle));
             speed.Y = (float)(compSpeed * Math.Cos(angle));
             // This clears sin/cos residue, so an axis with no travel does not creep, since Ceiling

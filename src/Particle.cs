@@ -98,13 +98,13 @@ namespace Platformer
 
         public sealed override void Update(GameTime gameTime)
         {
-            this.rotation += (float)(gameTime.ElapsedGameTime.Milliseconds * rotRateScale);
+            this.rotation += gameTime.ElapsedGameTime.Milliseconds * rotRateScale;
             this.textureScale -= gameTime.ElapsedGameTime.Milliseconds * shrinkRateScale;
 
             // Offsets build up over the particle's lifetime and are applied from origPosition each
             // frame, so the path does not depend on earlier rectangle changes.
-            xOff += (float)(gameTime.ElapsedGameTime.Milliseconds * xScale);
-            yOff += (float)(gameTime.ElapsedGameTime.Milliseconds * yScale);
+            xOff += gameTime.ElapsedGameTime.Milliseconds * xScale;
+            yOff += gameTime.ElapsedGameTime.Milliseconds * yScale;
 
             this.rectangle.X = this.origPosition.X;
             this.rectangle.Y = this.origPosition.Y;

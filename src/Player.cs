@@ -552,8 +552,8 @@ namespace Platformer
             if (skipSpeed != 0.0d) running = false;
 
             //Walk helper method with input
-            if (running) Walk((double)currentState.ThumbSticks.Left.X, maxRunSpeed);
-            else Walk((double)currentState.ThumbSticks.Left.X, maxWalkSpeed);
+            if (running) Walk(currentState.ThumbSticks.Left.X, maxRunSpeed);
+            else Walk(currentState.ThumbSticks.Left.X, maxWalkSpeed);
 
         }
 

@@ -177,7 +177,7 @@ namespace Platformer
 
             if(!this.notStarted)
             {
-                this.rotation += (float)(gameTime.ElapsedGameTime.Milliseconds * this.rotRateScale);
+                this.rotation += gameTime.ElapsedGameTime.Milliseconds * this.rotRateScale;
 
                 if (this.expired)
                 {

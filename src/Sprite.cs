@@ -703,15 +703,15 @@ namespace Platformer
             {
                 index = z / dimensions.X;
 
-                double percentage = (double)index / (double)dimensions.Y;
+                double percentage = (double)index / dimensions.Y;
 
                 // Maps row position to 50 to 100 percent brightness, so the top row is half the
                 // base colour, darkening nothing below that.
                 percentage = (percentage * .5) + .5;
 
-                r = (int)((double)this.color.R * percentage);
-                g = (int)((double)this.color.G * percentage);
-                b = (int)((double)this.color.B * percentage);
+                r = (int)(this.color.R * percentage);
+                g = (int)(this.color.G * percentage);
+                b = (int)(this.color.B * percentage);
 
                 colorArray[z] = new Color(r, g, b);
             }
@@ -732,7 +732,7 @@ namespace Platformer
                     // Screen-fixed sprites reset scale to 1 and draw at their raw rectangle
                     // position, ignoring the camera.
                     Transform(new Point(0, 0), 1, Rectangle.Empty);
-                    spriteBatch.Draw(texture.getTexture(), new Vector2((float)rectangle.X, (float)rectangle.Y), GetSourceRectangle(), color * alphaValue, rotation, origin, (float)(scale * textureScale), spriteEffects, GetScaledLayer());
+                    spriteBatch.Draw(texture.getTexture(), new Vector2(rectangle.X, rectangle.Y), GetSourceRectangle(), color * alphaValue, rotation, origin, (float)(scale * textureScale), spriteEffects, GetScaledLayer());
                 }
 
             }
