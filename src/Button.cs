@@ -713,11 +713,10 @@ namespace Platformer
             {
                 base.Draw(spriteBatch);
 
-                string textString = label;
                 // Centres the label on the button by subtracting half the measured text size from
                 // the button's centre point.
-                spriteBatch.DrawString(font, textString, new Vector2(rectangle.X + rectangle.Width / 2 - font.MeasureString(textString).X / 2,
-                                                        rectangle.Y + rectangle.Height / 2 - font.MeasureString(textString).Y / 2), Color.White,
+                spriteBatch.DrawString(font, label, new Vector2(rectangle.X + rectangle.Width / 2 - font.MeasureString(label).X / 2,
+                                                        rectangle.Y + rectangle.Height / 2 - font.MeasureString(label).Y / 2), Color.White,
                                                         0f, Vector2.Zero, Vector2.One, SpriteEffects.None, 0f);
             }
         }

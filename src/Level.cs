@@ -2071,7 +2071,6 @@ namespace Platformer
         {
             GenerateColor(baseColour);
 
-            Point tempPoint = position;
             for (int i = 0; i <= spriteMult; i++)
             {
                 switch (r.Next(2))
@@ -2095,7 +2094,6 @@ namespace Platformer
                 }
                 position.X += 128;
             }
-            position = tempPoint;
         }
 
         //generate stairs

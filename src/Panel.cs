@@ -19,7 +19,6 @@ namespace Platformer
             XTexture texture, SpriteFont font, Selection selection)
         {
             this.position = position;
-            Int32 index = 0;
             this.columns = columns;
 
             buttons = new List<Button>();
@@ -28,8 +27,8 @@ namespace Platformer
             {
                 // Row-major placement; with 3 columns the fifth button (index 4) goes to column 1,
                 // row 1.
-                int x = index % columns;
-                int y = index / columns;
+                int x = i % columns;
+                int y = i / columns;
                 // Each cell advances by the button size plus padding, so the last column and row
                 // also carry trailing padding.
                 Point location = new Point(position.X + x *
@@ -38,7 +37,6 @@ namespace Platformer
 
                 buttons.Add(new Button(location, buttonSize, texture, font, 
                     buttonTypes[i], selection));
-                index++;
             }
         }
         public void Draw(SpriteBatch spriteBatch)
