@@ -9,8 +9,8 @@ using Microsoft.Xna.Framework.Input;
 namespace Platformer
 {
     /// <summary>
-    /// The start: loads every texture list, the font and the sound bank, then runs the main menu,
-    /// the level loop and the editor.
+    /// Loads every texture list, the font and the sound bank, then runs the main menu, the level
+    /// loop and the editor.
     /// </summary>
     public class PlatformerGame : Game
     {
