@@ -74,7 +74,7 @@ namespace Platformer
             {
                 Button.Type.CollideMode,
                 Button.Type.ShowCollideMode,
-                default(Button.Type),
+                Button.Type.ChangeNudgeMode,
                 Button.Type.ShowNudgeMode
             };
 
