@@ -89,10 +89,10 @@ namespace Platformer
 
             // The torch is built separately so its frame rate and free flag are set before it
             // joins the list.
-            var ti = new XTexture(gameContent.Load<Texture2D>("images/Decal/Cave_Torch"), list.Count(),new Point(2, 2), 3, 3, "images/Decal/Cave_Torch", new Point(40, 56));
-            ti.fps = 15;
-            ti.free = true;
-            list.Add(ti);
+            var torch = new XTexture(gameContent.Load<Texture2D>("images/Decal/Cave_Torch"), list.Count(),new Point(2, 2), 3, 3, "images/Decal/Cave_Torch", new Point(40, 56));
+            torch.fps = 15;
+            torch.free = true;
+            list.Add(torch);
             validTextures[16] = list.Count - 1;
         }
 

@@ -3982,10 +3982,10 @@ namespace Platformer
             scene.sprites.Add(new Sprite(new Point(currentPoint.X, currentPoint.Y - (12*32)), new Point(length, 32 * 4), textures[Sprite.validTextures[0]], false));
             RestrictAll(scene.sprites[scene.sprites.Count - 1]);
 
-            Sprite l = new Sprite(new Point(currentPoint.X, currentPoint.Y - (12 * 32) - 32 * 4 - (2 * 32)), new Point(32 * 4, 16 * 4 * 4), textures[Sprite.validTextures[4]], false);
-            l.layer = .6f;
-            RestrictAll(l);
-            scene.sprites.Add(l);
+            Sprite leftWall = new Sprite(new Point(currentPoint.X, currentPoint.Y - (12 * 32) - 32 * 4 - (2 * 32)), new Point(32 * 4, 16 * 4 * 4), textures[Sprite.validTextures[4]], false);
+            leftWall.layer = .6f;
+            RestrictAll(leftWall);
+            scene.sprites.Add(leftWall);
 
             Sprite rightWall = new Sprite(new Point(currentPoint.X + (length - 128), currentPoint.Y - (12 * 32) - 32 * 4 - (2 * 32)), new Point(32 * 4, 16 * 4 * 4), textures[Sprite.validTextures[4]], false);
             rightWall.layer = .6f;
